@@ -247,8 +247,8 @@ public class MenuChallengeResult : MonoBehaviour {
 	void OnEnable() {
 		Server.postChallengeSuccessEvent += postChallengeSuccess;
 		Server.postChallengeFailedEvent += postChallengeFailed;
-		// Academic saves share these handlers with normal posts. PutChallenge reports no event
-		// that is handled here.
+		// Academic saves share these handlers with normal posts; PutChallenge answers through the
+		// post events.
 		Server.putAcademicChallengeSuccessEvent += postChallengeSuccess;
 		Server.putAcademicChallengeFailedEvent += postChallengeFailed;
 	}

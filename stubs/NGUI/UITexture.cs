@@ -1,0 +1,24 @@
+// Stand-in for NGUI's UITexture (NGUI not to be had here): a widget showing a texture through its material;
+// the material is made on first use when there is none.
+using UnityEngine;
+
+public class UITexture : UIWidget
+{
+	protected Shader mShader;
+	protected Texture mTexture;
+
+	public Shader shader { get { return mShader; } set { mShader = value; } }
+
+	public override Material material {
+		get {
+			if (mMat == null) { mMat = new Material(mShader); if (mTexture != null) mMat.mainTexture = mTexture; }
+			return mMat;
+		}
+		set { mMat = value; }
+	}
+
+	public override Texture mainTexture {
+		get { return mMat != null ? mMat.mainTexture : mTexture; }
+		set { mTexture = value; if (mMat != null) mMat.mainTexture = value; }
+	}
+}

@@ -1,0 +1,69 @@
+// Stand-in for Unity's Quaternion (engine not rebuilt): rotations with Euler angles in degrees (Z, X, Y order as Unity).
+using System;
+
+namespace UnityEngine {
+	public partial struct Quaternion : IEquatable<Quaternion> {
+		public float x, y, z, w;
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+
+		public static Quaternion operator *(Quaternion a, Quaternion b) {
+			return new Quaternion(
+				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+		public static Vector3 operator *(Quaternion q, Vector3 v) {
+			Vector3 u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = 2f * Vector3.Cross(u, v);
+			return v + q.w * t + Vector3.Cross(u, t);
+		}
+		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
+		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+		public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n == 0 ? identity : new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis) {
+			axis = axis.normalized;
+			float h = angle * Mathf.Deg2Rad * 0.5f, s = Mathf.Sin(h);
+			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
+		}
+		public static Quaternion Euler(float x, float y, float z) {
+			return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+		}
+		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
+		public Vector3 eulerAngles {
+			get {
+				// inverse of Euler: q = Ry * Rx * Rz
+				float sinX = 2f * (w * x - y * z);
+				float ex = Mathf.Abs(sinX) >= 1f ? Mathf.Sign(sinX) * 90f : Mathf.Asin(sinX) * Mathf.Rad2Deg;
+				float ey = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg;
+				float ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
+				return new Vector3(Mathf.Repeat(ex, 360f), Mathf.Repeat(ey, 360f), Mathf.Repeat(ez, 360f));
+			}
+			set { this = Euler(value); }
+		}
+		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+		public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
+			forward = forward.normalized;
+			if (forward.sqrMagnitude == 0) return identity;
+			float yaw = Mathf.Atan2(forward.x, forward.z) * Mathf.Rad2Deg;
+			float pitch = -Mathf.Asin(Mathf.Clamp(forward.y, -1, 1)) * Mathf.Rad2Deg;
+			return Euler(pitch, yaw, 0);
+		}
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return Lerp(a, b, t); }
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
+			t = Mathf.Clamp01(t);
+			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			var q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+			float n = Mathf.Sqrt(Dot(q, q));
+			return n == 0 ? identity : new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+		}
+		public static float Angle(Quaternion a, Quaternion b) { return Mathf.Acos(Mathf.Min(Mathf.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg; }
+		public bool Equals(Quaternion o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
+		public override bool Equals(object o) { return o is Quaternion q && Equals(q); }
+		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+}

@@ -1,0 +1,99 @@
+// Stand-in for Unity's Transform (engine not rebuilt): local position/rotation/scale, world values composed
+// through the parents, the parent/child hierarchy, Find with '/' paths and enumeration of children.
+// Setting parent keeps the local values (no real matrices here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	public partial class Transform : Component, IEnumerable {
+		Transform parentValue;
+		internal readonly List<Transform> children = new List<Transform>();
+		public Vector3 localPosition;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+		public bool hasChanged;
+
+		public Transform parent {
+			get { return parentValue; }
+			set {
+				if (value == parentValue) return;
+				if (!ReferenceEquals(parentValue, null)) parentValue.children.Remove(this);
+				parentValue = value;
+				if (!ReferenceEquals(value, null)) value.children.Add(this);
+				Runtime.RefreshHierarchy(gameObject);
+			}
+		}
+		public void SetParent(Transform p) { parent = p; }
+		public void SetParent(Transform p, bool worldPositionStays) { parent = p; }
+		internal void DetachSilently() {
+			if (!ReferenceEquals(parentValue, null)) parentValue.children.Remove(this);
+			parentValue = null;
+		}
+
+		public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
+		public int childCount { get { return children.Count; } }
+		public int GetChildCount() { return children.Count; }
+		public Transform GetChild(int index) { return children[index]; }
+		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
+		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
+		public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
+		public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+
+		public Transform Find(string name) {
+			Transform t = this;
+			foreach (string part in name.Split('/')) {
+				if (part.Length == 0) continue;
+				Transform found = null;
+				foreach (Transform c in t.children) if (c.name == part) { found = c; break; }
+				if (found == null) return null;
+				t = found;
+			}
+			return t;
+		}
+		public Transform FindChild(string name) { return Find(name); }
+
+		internal IEnumerable<Transform> SelfAndDescendants() {
+			yield return this;
+			foreach (Transform c in children.ToArray())
+				foreach (Transform d in c.SelfAndDescendants()) yield return d;
+		}
+
+		// world space
+		public Vector3 position {
+			get { return parentValue == null ? localPosition : parentValue.TransformPoint(localPosition); }
+			set { localPosition = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation {
+			get { return parentValue == null ? localRotation : parentValue.rotation * localRotation; }
+			set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+		}
+		public Vector3 lossyScale { get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+
+		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
+		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+		public Vector3 InverseTransformPoint(Vector3 p) {
+			Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
+			return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
+		}
+		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(position, rotation, lossyScale); } }
+		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
+
+		public void Translate(Vector3 t) { localPosition += t; }
+		public void Translate(float x, float y, float z) { localPosition += new Vector3(x, y, z); }
+		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
+		public void LookAt(Transform target) { LookAt(target.position); }
+	}
+}
