@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// One row in the home list for a class challenge set by the player's teacher. Its dictionary
-/// (from Server.GetAcademicChallenges) has id, skill, theme, exercise_type, message, owner (the
-/// teacher: id, name, level, mark, color, provider) and data.questions (id, level, title, question,
-/// tip, media_type, options). Continuing it plays the challenge alone, without jokers.
+/// (from Server.GetAcademicChallenges) has id, title, skill, theme, exercise_type, message,
+/// teacher (id, uid, name, level, mark, color, provider; also given as joined, the student being
+/// owner) and data.questions (id, level, title, question, tip, media_type, options). Continuing it
+/// plays the challenge alone, without jokers.
 /// </summary>
 public class TournamentClassFlipButton : MonoBehaviour {
 	public UILabel TitleLabel;
@@ -25,10 +26,12 @@ public class TournamentClassFlipButton : MonoBehaviour {
 		UserData teacher = GetTeacher();
 		int skill = IntOf(challenge, "skill", ChallengeData.READING);
 		int theme = IntOf(challenge, "theme", -1);
-		string message = challenge["message"] as string;
+		string title = challenge["title"] as string;
+		if (string.IsNullOrEmpty(title))
+			title = challenge["message"] as string;
 
 		if (TitleLabel != null)
-			TitleLabel.text = string.IsNullOrEmpty(message) ? teacher.Name : message;
+			TitleLabel.text = string.IsNullOrEmpty(title) ? teacher.Name : title;
 		if (TeacherName != null)
 			TeacherName.text = teacher.Name;
 		if (SkillLabel != null)
@@ -95,9 +98,10 @@ public class TournamentClassFlipButton : MonoBehaviour {
 	private UserData GetTeacher()
 	{
 		UserData teacher = new UserData();
-		IDictionary owner = challengeDictionary["owner"] as IDictionary;
+		IDictionary owner = (challengeDictionary["teacher"] as IDictionary) ?? (challengeDictionary["joined"] as IDictionary);
 		if (owner != null) {
 			teacher.UserID = "" + IntOf(owner, "id", 0);
+			teacher.FacebookID = (owner["uid"] as string) ?? "0";
 			teacher.Name = (owner["name"] as string) ?? string.Empty;
 			teacher.Level = IntOf(owner, "level", UserData.LEVELS[0]);
 			teacher.Mark = IntOf(owner, "mark", 0);
