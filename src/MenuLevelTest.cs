@@ -53,7 +53,7 @@ public class MenuLevelTest : MonoBehaviour {
 
 	void showNextQuestion () {
 
-		// currentQuestion is pre-incremented, so the first question shown is index 1.
+		// currentQuestion is pre-incremented from -1, so the first question shown is index 0.
 		challengeData.currentQuestion++;
 
 		if(challengeData.currentQuestion < challengeData.Questions.Count){

@@ -6,7 +6,7 @@ using MiniJSON;
 using UnityEngine;
 
 /// <summary>
-/// Client of the game's REST server (routes in the project's ROUTES notes). Every call sends one
+/// Client of the game's REST server (its routes: stubs/GameServer/Program.cs). Every call sends one
 /// request with the signed-in auth_token; the answer's body reaches the success event, an error the
 /// failure event as text, always on a later frame of the main loop.
 /// </summary>

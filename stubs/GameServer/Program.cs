@@ -81,7 +81,7 @@ namespace GameServer
 		}
 	}
 
-	/// <summary>The route table (see the project's ROUTES notes); every answer is JSON, errors {"errors":[...]}.</summary>
+	/// <summary>The route table; every answer is JSON, errors {"errors":[...]}.</summary>
 	static class Routes
 	{
 		static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
