@@ -288,7 +288,7 @@ public class Utils {
 	}
 
 	/// <summary>
-	/// Indexes fold to a mirrored shade: middleIndex is 5, so 5 maps to 5, 6 to 4 and 11 to -1.
+	/// Indexes fold to a mirrored shade: middleIndex is 5, so 0..11 give shades 0,1,2,3,4,6,5,4,3,2,1,0.
 	/// Larger indexes wrap by fraction, e.g. 23/11 = 2.09, 0.09*11 gives 1.
 	/// </summary>
 	public static Color32 GetColorForIndexInPairs(int index){
@@ -307,8 +307,7 @@ public class Utils {
 
 		int middleIndex = (maximumIndex / 2);
 
-		// An index of 11, given or produced by wrapping, produces -1 here, which listColors
-		// rejects.
+		// Mirrors from the middle: 5 gives 6, 6 gives 5, 11 gives 0.
 		if (index >= middleIndex) {
 			index = middleIndex - (index - (middleIndex + 1));		
 		}

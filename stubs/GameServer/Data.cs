@@ -57,11 +57,11 @@ namespace GameServer
 	{
 		static byte[] png, wav;
 
-		/// <summary>A 4x4 white PNG.</summary>
+		/// <summary>A 16x16 white PNG (larger than the 8x8 placeholder the game treats as no picture).</summary>
 		public static byte[] BlankPng()
 		{
 			if (png != null) return png;
-			const int w = 4, h = 4;
+			const int w = 16, h = 16;
 			MemoryStream raw = new MemoryStream();
 			for (int y = 0; y < h; y++) { raw.WriteByte(0); for (int x = 0; x < w * 3; x++) raw.WriteByte(255); }
 			MemoryStream z = new MemoryStream();

@@ -23,6 +23,9 @@ public abstract class GameTest : IDisposable
 		FacebookCombo.StandInName = "Facebook Player";
 		IAP.StandInPays = false;
 		TwitterCombo.StandInLoggedIn = false;
+		Utils.ClearTournamentUsersCache();
+		Utils.setLoading(false);
+		User.ClearOwnedThemes();
 		server = GameServerApp.Start();
 		Server.BaseURL = server.Url;
 		Scene.Prefab<LoadingSpinner>("LoadingSpinner");
