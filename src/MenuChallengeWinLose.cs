@@ -201,7 +201,6 @@ public class MenuChallengeWinLose : MonoBehaviour
 			gainedXP = challengeData.GetTotalScore(2);
 		
 		ExpBubbleLabel.text = "+"+gainedXP;
-		CoinsBubbleLabel.text = "+"+gainedCoins;
 		
 		challengeSkillID = challengeData.SkillID;
 		
@@ -236,6 +235,7 @@ public class MenuChallengeWinLose : MonoBehaviour
 		} else {
 			gainedCoins = 1;
 		}
+		CoinsBubbleLabel.text = "+"+gainedCoins;
 		currentCoinsValue = User.getCredit();
 		newCoinsValue = currentCoinsValue;
 		
