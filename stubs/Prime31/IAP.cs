@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 in-app billing (IAP, IAPProduct, GoogleIABManager): no store here.
-// Product data is an empty list and every purchase answers unpaid, each on a later frame. Only a
+// Product data is an empty list (unless a test fills IAP.StandInProducts) and every purchase answers unpaid, each on a later frame. Only a
 // test may set IAP.StandInPays = true; then a purchase fires
 // GoogleIABManager.purchaseCompleteAwaitingVerificationEvent(purchase data JSON, signature) and
 // after it the purchase callback with true, as the Android billing does.
@@ -17,11 +17,12 @@ public class IAPProduct
 public static class IAP
 {
 	public static bool StandInPays = false;
+	public static readonly List<IAPProduct> StandInProducts = new List<IAPProduct>();
 	static int orderCount;
 
 	public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler)
 	{
-		Host.Post(delegate { completionHandler(new List<IAPProduct>()); });
+		Host.Post(delegate { completionHandler(new List<IAPProduct>(StandInProducts)); });
 	}
 
 	public static void purchaseConsumableProduct(string productId, Action<bool> completionHandler)

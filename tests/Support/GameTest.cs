@@ -26,6 +26,7 @@ public abstract class GameTest : IDisposable
 		Utils.ClearTournamentUsersCache();
 		Utils.setLoading(false);
 		User.ClearOwnedThemes();
+		IAP.StandInProducts.Clear();
 		server = GameServerApp.Start();
 		Server.BaseURL = server.Url;
 		Scene.Prefab<LoadingSpinner>("LoadingSpinner");
