@@ -44,16 +44,7 @@ public class HomeTests : GameTest
 
 	static void As(string name, string password = "secret")
 	{
-		string answer = null;
-		Action<string> ok = r => answer = r;
-		User.clear();
-		User.setEmail(name.Contains("@") ? name : name + "@mail.com");
-		User.setPassword(password);
-		Server.loginSuccessEvent += ok;
-		Server.Login();
-		Until(() => answer != null, "login");
-		Server.loginSuccessEvent -= ok;
-		User.update(answer);
+		LogIn(name.Contains("@") ? name : name + "@mail.com", password);
 	}
 
 	static int Save(Action<ChallengeData> call, ChallengeData c)

@@ -49,19 +49,6 @@ public class NewChallengeTests : GameTest
 		popUp.OnSubmit();
 	}
 
-	static void Login(string email, string password)
-	{
-		string answer = null;
-		System.Action<string> ok = r => answer = r;
-		User.clear();
-		User.setEmail(email);
-		User.setPassword(password);
-		Server.loginSuccessEvent += ok;
-		Server.Login();
-		Until(() => answer != null, "login");
-		Server.loginSuccessEvent -= ok;
-		User.update(answer);
-	}
 
 	string[] Contacts()
 	{
@@ -130,7 +117,7 @@ public class NewChallengeTests : GameTest
 	[InlineData(true)]
 	public void N3_FriendsAndClassmates(bool classmates)
 	{
-		if (classmates) Login("teacher@academy.test", "teacher");
+		if (classmates) LogIn("teacher@academy.test", "teacher");
 		else {
 			SignIn("alice");
 			int followed = 0;

@@ -478,19 +478,6 @@ public class ProfileShopTests : GameTest, IDisposable
 			Kids<ChatEntry>(c.chatTable).Select(e => e.tag + " " + e.TimeLabel.text + " " + e.MessageLabel.text));
 	}
 
-	static void LogIn(string email, string password)
-	{
-		string answer = null;
-		Action<string> ok = r => answer = r;
-		User.clear();
-		User.setEmail(email);
-		User.setPassword(password);
-		Server.loginSuccessEvent += ok;
-		Server.Login();
-		Until(() => answer != null, "login");
-		Server.loginSuccessEvent -= ok;
-		User.update(answer);
-	}
 
 	[Theory]
 	[InlineData("sam@academy.test", "student", true)]

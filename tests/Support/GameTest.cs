@@ -73,7 +73,7 @@ public abstract class GameTest : IDisposable
 		Host.RunFrame();
 	}
 
-	/// <summary>Registers and signs in a player through Server and User, as the login screens do.</summary>
+	/// <summary>Registers (unless taken) and signs in a player through Server and User, as the login screens do.</summary>
 	protected static void SignIn(string name, string password = "secret")
 	{
 		string error = null, answer = null;
@@ -86,12 +86,21 @@ public abstract class GameTest : IDisposable
 		Server.Register();
 		Until(() => answer != null || error != null, "register");
 		Server.registerSuccessEvent -= ok; Server.registerFailedEvent -= failed;
-		answer = null; error = null;
-		Server.loginSuccessEvent += ok; Server.loginFailedEvent += failed;
+		LogIn(name + "@mail.com", password);
+	}
+
+	/// <summary>Signs in an existing player through Server and User, as the login popup does.</summary>
+	protected static void LogIn(string email, string password = "secret")
+	{
+		string answer = null;
+		Action<string> ok = r => answer = r;
+		User.clear();
+		User.setEmail(email);
+		User.setPassword(password);
+		Server.loginSuccessEvent += ok;
 		Server.Login();
-		Until(() => answer != null || error != null, "login");
-		Server.loginSuccessEvent -= ok; Server.loginFailedEvent -= failed;
-		Assert.Null(error);
+		Until(() => answer != null, "login");
+		Server.loginSuccessEvent -= ok;
 		User.update(answer);
 	}
 }
