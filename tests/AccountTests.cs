@@ -104,12 +104,9 @@ public class AccountTests : GameTest
 	{
 		SignIn("alice");
 		User.clear();
-		Scene.Prefab<PopUpLogin>("PopUpLogin", p => Scene.Child("Anchor", p.gameObject).AddComponent<UIAnchor>());
-		MenuLogin login = Screen<MenuLogin>();
+		LoginScreen().LoginAccount();
 		Host.RunFrame();
-		login.LoginAccount();
-		Host.RunFrame();
-		PopUpLogin popUp = GameObject.Find("PopUpLogin").GetComponent<PopUpLogin>();
+		PopUpLogin popUp = Find<PopUpLogin>("PopUpLogin");
 		popUp.nameInput.text = "alice@mail.com";
 		popUp.passInput.text = "secret";
 		popUp.OnSubmit();
