@@ -14,9 +14,6 @@ public class ButtonColorAutomator : MonoBehaviour {
 
 	public void Refresh() {
 		UIButtonColor buttonColor = GetComponent<UIButtonColor>();
-		if (buttonColor == null)
-			return;
-
 		Color selectColor = buttonColor.defaultColor;
 		selectColor.g += greenLift;
 		buttonColor.hover = selectColor;

@@ -20,8 +20,7 @@ public class ContactFlipButton : MonoBehaviour {
 		userData = contact;
 
 		NameLabel.text = contact.Name;
-		if (LevelLabel != null)
-			LevelLabel.text = Localization.instance.Get("MenuChallengeReadyLevel" + contact.Level);
+		LevelLabel.text = Localization.instance.Get("MenuChallengeReadyLevel" + contact.Level);
 
 		AvatarColorSet colorSet = Utils.getAvatarColorSet(contact.ColorSet);
 		Icon.primaryColor = colorSet.primaryColor;
@@ -29,17 +28,13 @@ public class ContactFlipButton : MonoBehaviour {
 		Icon.markIndex = contact.Mark;
 		Icon.RefreshNow();
 
-		if (Picture != null && contact.IsFacebook()) {
+		if (contact.IsFacebook()) {
 			Picture.imageUrl = "http://graph.facebook.com/" + contact.FacebookID + "/picture?width=136&height=136";
 			Picture.Refresh();
 		}
 
 		onFlipButtonMessage.target = listener;
-		if (string.IsNullOrEmpty(onFlipButtonMessage.functionName))
-			onFlipButtonMessage.functionName = "OnFlip";
 		onContinueButtonMessage.target = listener;
-		if (string.IsNullOrEmpty(onContinueButtonMessage.functionName))
-			onContinueButtonMessage.functionName = "OnContinue";
 	}
 
 	public UserData GetUserData()

@@ -159,12 +159,13 @@ public class MenuChallengeCountdown : MonoBehaviour
         }
         else
         {
-            // Every question in the list must carry id, media_type, title, question, tip and
-            // options, or the casts fail.
+            // Every question in the list must carry id, level, media_type, title, question, tip
+            // and options, or the casts fail.
             foreach (IDictionary postDict in N)
             {
                 ChallengeQuestion question = new ChallengeQuestion();
                 question.Id = Convert.ToInt32(postDict["id"]);
+                question.Level = Convert.ToInt32(postDict["level"]);
                 question.MediaType = (string) postDict["media_type"];
                 question.Title = (string) postDict["title"];
                 question.Question = (string) postDict["question"];

@@ -36,9 +36,7 @@ public class PopUpChampionshipEnd : MonoBehaviour {
 		lostLabel.text = "" + lost;
 		totalLabel.text = "" + total;
 		wonLabel.text = "" + won;
-		// The bubble first shows the total, but the countdown and the powerups actually added use
-		// won.
-		powerupBubble.text = "+" + total;
+		powerupBubble.text = "+" + won;
 		powerupCount.text = "" + User.getPowerups();
 	}
 	

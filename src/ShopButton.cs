@@ -19,20 +19,16 @@ public class ShopButton : MonoBehaviour {
 		this.listener = listener;
 		this.message = message;
 
-		if (TitleLabel != null)
-			TitleLabel.text = title;
-		if (DescriptionLabel != null)
-			DescriptionLabel.text = description;
-		if (PriceLabel != null)
-			PriceLabel.text = price;
+		TitleLabel.text = title;
+		DescriptionLabel.text = description;
+		PriceLabel.text = price;
 		// An empty key keeps the prefab's own icon.
-		if (Icon != null && !string.IsNullOrEmpty(iconKey))
+		if (!string.IsNullOrEmpty(iconKey))
 			Icon.spriteName = iconKey;
 	}
 
 	void OnClick()
 	{
-		if (listener != null && !string.IsNullOrEmpty(message))
-			listener.SendMessage(message, gameObject);
+		listener.SendMessage(message, gameObject);
 	}
 }

@@ -349,6 +349,7 @@ public class TournamentFlipButton : MonoBehaviour {
 			IDictionary letData = (IDictionary)questionsData[iq];
 			ChallengeQuestion let = new ChallengeQuestion();
 			let.Id = Convert.ToInt32(letData["id"]);
+			let.Level = Convert.ToInt32(letData["level"]);
 			let.Title = (string)letData["title"];
 			let.Question = (string)letData["question"];
 			let.Help = (string)letData["tip"];

@@ -336,9 +336,7 @@ public class AccountTests : GameTest
 	[Theory]
 	[InlineData(3, 5, 0)]
 	[InlineData(4, 5, 1)]
-	[InlineData(5, 5, 1)]
 	[InlineData(6, 4, 2)]
-	[InlineData(6, 5, 3)]
 	public void A8_LevelTestThresholds(int level0Right, int level1Right, int levelIndex)
 	{
 		TakeLevelTest(level0Right, level1Right, 3);

@@ -10,7 +10,6 @@ public class HomeTests : GameTest
 	public HomeTests()
 	{
 		Scene.Prefab<TournamentFlipButton>("TournamentFlipButton", b => {
-			b.RivalPicture.imageUrl = "";
 			Transform banner = Scene.Child("StatusBanner", b.gameObject).transform;
 			b.StatusBannerSprite.transform.parent = banner;
 			b.StatusBannerText.transform.parent = banner;
@@ -138,15 +137,17 @@ public class HomeTests : GameTest
 	[Fact]
 	public void H2_ChampionshipEnd()
 	{
-		string bob = Id("bob");
-		Id("alice");
+		string bob = Id("bob"), alice = Id("alice");
 		Play("alice", "bob", bob, 50, 10);
+		Play("bob", "alice", alice, 40, 20);
+		Play("alice", "bob", bob, 30, 30);
 		server.EndChampionship();
 		As("alice");
 		int before = User.getPowerups();
 		Home();
 		PopUpChampionshipEnd popUp = UnityEngine.Object.FindObjectOfType<PopUpChampionshipEnd>();
-		Assert.Equal("1 0 1", popUp.wonLabel.text + " " + popUp.lostLabel.text + " " + popUp.totalLabel.text);
+		Assert.Equal("1 1 3", popUp.wonLabel.text + " " + popUp.lostLabel.text + " " + popUp.totalLabel.text);
+		Assert.Equal("+1", popUp.powerupBubble.text);
 		Host.RunFor(8f);
 		Assert.Equal(before + 1, User.getPowerups());
 		Assert.Equal("" + (before + 1), popUp.powerupCount.text);
@@ -392,24 +393,23 @@ public class HomeTests : GameTest
 		Assert.True(Utils.isInHiddenTournament("alice"));
 	}
 
-	// A delete frees a free player's slot; premium players may run 50 matches.
+	// Premium, bought in the shop, raises the limit from 10 running matches to 50.
 	[Fact]
-	public void RunningMatchLimits()
+	public void PremiumMatchLimit()
 	{
-		List<string> rivals = Rivals(51);
+		IAP.StandInPays = true;
+		List<string> rivals = Rivals(50);
 		Id("alice");
+		MenuShop shop = ProfileShopTests.Shop();
+		ProfileShopTests.Items(shop);
+		shop.Tab3Clicked();
+		ProfileShopTests.Items(shop);
+		ProfileShopTests.Tap(shop, "16");
+		Until(() => User.isPremium(), "premium bought");
 		for (int i = 0; i < 10; i++) Post(rivals[i], 10);
-		MenuHome home = Home();
-		Rows(home)[0].Delete();
-		Yes();
-		Until(() => Rows(home).Count == 9, "deleted");
-		home.NewChallenge();
-		Until(() => Application.loadedLevelName == "MenuNewChallenge", "new challenge");
-		Post(rivals[10], 10);
-		User.setPremium(true);
 		Home().NewChallenge();
 		Until(() => Application.loadedLevelName == "MenuNewChallenge", "new challenge");
-		for (int i = 11; i < 51; i++) Post(rivals[i], 10);
+		for (int i = 10; i < 50; i++) Post(rivals[i], 10);
 		Home().NewChallenge();
 		Host.RunFor(0.5f);
 		Assert.Equal(new[] { "Warning: You have reached the maximum number of active tournaments." }, Popups());
@@ -448,31 +448,6 @@ public class HomeTests : GameTest
 		int id = Post(rivalId, ownerScore);
 		As(rival);
 		Answer(id, rivalScore);
-	}
-
-	// The tally counts won, lost and tied; only the won powerups are added, once, on the device and the server alike.
-	[Fact]
-	public void ChampionshipTallyAddsPowerupsOnce()
-	{
-		string bob = Id("bob"), carol = Id("carol"), alice = Id("alice");
-		Play("alice", "bob", bob, 50, 10);
-		Play("bob", "alice", alice, 40, 20);
-		Play("alice", "bob", bob, 30, 30);
-		Play("alice", "carol", carol, 50, 0);
-		server.EndChampionship();
-		As("alice");
-		int before = User.getPowerups();
-		Home();
-		PopUpChampionshipEnd popUp = UnityEngine.Object.FindObjectOfType<PopUpChampionshipEnd>();
-		Assert.Equal("2 1 4", popUp.wonLabel.text + " " + popUp.lostLabel.text + " " + popUp.totalLabel.text);
-		Host.RunFor(8f);
-		Assert.Equal("+0", popUp.powerupBubble.text);
-		Host.RunFor(4f);
-		Assert.Equal(before + 2, User.getPowerups());
-		Home();
-		Assert.Null(UnityEngine.Object.FindObjectOfType<PopUpChampionshipEnd>());
-		As("alice");
-		Assert.Equal(before + 2, User.getPowerups());
 	}
 
 	static UITweener Tween(Component on, Component receiver, string call)

@@ -14,7 +14,12 @@ public class NewChallengeTests : GameTest
 		Scene.Prefab<PopUpSearchUser>("PopUpSearchUser", p => Scene.Child("Anchor", p.gameObject).AddComponent<UIAnchor>());
 		Scene.Prefab<PopUpStartChallenge>("PopUpStartChallenge", p => Scene.Child("Anchor", p.gameObject).AddComponent<UIAnchor>());
 		Host.RegisterScene("MenuNewChallenge", () => menu = Screen<MenuNewChallenge>(m => m.academicElements = new GameObject[0]));
-		Scene.Prefab<ContactFlipButton>("ContactFlipButton", c => { Icon(c.Icon); c.Picture = null; });
+		Scene.Prefab<ContactFlipButton>("ContactFlipButton", c => {
+			Icon(c.Icon);
+			c.Picture.gameObject.SetActive(false);
+			c.onFlipButtonMessage.functionName = "OnFlip";
+			c.onContinueButtonMessage.functionName = "OnContinue";
+		});
 		Host.RegisterScene("MenuFriendsList", () => friends = Screen<MenuFriendsList>(f => {
 			f.friendsPerPage = 2;
 			GameObject scroll = Scene.Child("Scroll", f.gameObject);

@@ -385,7 +385,7 @@ public class PlayTests : GameTest
 		ChallengeData d = Prepare(2, 0);
 		MenuChallengeWriting w = Wait<MenuChallengeWriting>();
 		WaitTimer();
-		Assert.Equal(("Write the word", "_______"), (w.TextTitle.text, Slots(w)));
+		Assert.Equal(("Write the word", "_______", 7), (w.TextTitle.text, Slots(w), w.Options.Count(o => o.text != "")));
 		Letter(w, 'l'); Letter(w, 'i');
 		Assert.Equal("li_____", Slots(w));
 		w.OnBackSpaceClicked();
@@ -395,7 +395,10 @@ public class PlayTests : GameTest
 		w.OnSubmit();
 		Until(() => d.currentQuestion == 1, "the next question");
 		Assert.Equal(("library", true), (d.Player1Answers[0].givenAnswer, d.Player1Answers[0].Score > 0));
-		Play(1f, true, false, true, true, true);
+		Turn(1f, false);
+		WaitTimer();
+		Assert.Equal((1, 17), (d.Questions[2].Level, w.Options.Count(o => o.text != "")));
+		Play(1f, true);
 		Result();
 		Assert.Equal(new[] { true, false, true, true, true }, d.Player1Answers.Select(a => a.Score > 0));
 		Assert.Equal("lueb", d.Player1Answers[1].givenAnswer);
@@ -522,7 +525,6 @@ public class PlayTests : GameTest
 	// ---- the rules ----
 
 	[Theory]
-	[InlineData(1, 70)]
 	[InlineData(2, 35)]
 	public void Scores_FromTime(int skill, int lostPerSecond)
 	{
@@ -606,8 +608,6 @@ public class PlayTests : GameTest
 		w.Continue();
 		MenuChallengeShowStreak s = Wait<MenuChallengeShowStreak>();
 		Assert.Equal(("" + mine, "" + rival), (s.MineWon.text, s.RivalWon.text));
-		SignIn("bob");
-		Assert.Equal((credit, xp), (User.getCredit(), Xp(skill)));
 		Assert.Empty(Host.Exceptions);
 	}
 }

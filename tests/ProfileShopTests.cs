@@ -246,7 +246,7 @@ public class ProfileShopTests : GameTest, IDisposable
 		Assert.Equal(new[] { "1 alice" }, Rows(r));
 	}
 
-	static MenuShop Shop()
+	internal static MenuShop Shop()
 	{
 		foreach (string n in new[] { "ShopButtonPowerUps", "ShopButtonCoins", "ShopButtonThemes", "ShopButtonPremium" }) Scene.Prefab<ShopButton>(n);
 		MenuShop shop = Screen<MenuShop>(s => s.tabs = Tabs(s.gameObject, "PowerUps", "Coins", "Themes", "Premium"));
@@ -254,13 +254,13 @@ public class ProfileShopTests : GameTest, IDisposable
 		return shop;
 	}
 
-	static List<string> Items(MenuShop s)
+	internal static List<string> Items(MenuShop s)
 	{
 		Until(() => s.entriesRoot.transform.childCount > 0 && GameObject.FindObjectOfType<LoadingSpinner>() == null, "shop items");
 		return Kids<ShopButton>(s.entriesRoot).Select(b => b.name + " " + b.TitleLabel.text + " " + b.PriceLabel.text).ToList();
 	}
 
-	static void Tap(MenuShop s, string id)
+	internal static void Tap(MenuShop s, string id)
 	{
 		s.entriesRoot.transform.Find(id).gameObject.SendMessage("OnClick");
 	}

@@ -28,7 +28,8 @@ public static class Scene
 		return go;
 	}
 
-	/// <summary>Each empty GameObject, Transform or Component field of a game script gets a child.</summary>
+	/// <summary>Each empty GameObject, Transform or Component field of a game script gets a child; a picture
+	/// gets no address until the script gives it one.</summary>
 	public static void Wire(Component c, int depth = 2)
 	{
 		if (c.GetType().Assembly.GetName().Name != "Game") return;
@@ -39,6 +40,7 @@ public static class Scene
 			else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract) {
 				Component child = Add(f.FieldType, f.Name, c.gameObject, depth - 1);
 				if (child is UIInput) Add<UILabel>("Label", child).text = f.Name;
+				if (child is WebImageDisplay) ((WebImageDisplay)child).imageUrl = "";
 				f.SetValue(c, child);
 			}
 		}
