@@ -28,18 +28,6 @@ namespace HTTP
 			this.uri = uri;
 		}
 
-		public Request(string method, string uri, byte[] bytes) : this(method, uri)
-		{
-			this.bytes = bytes;
-		}
-
-		public Request(string method, string uri, string text) : this(method, uri)
-		{
-			Text = text;
-		}
-
-		public bool isDone { get { return state == RequestState.Done; } }
-
 		public string Text {
 			get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); }
 			set { bytes = value == null ? null : Encoding.UTF8.GetBytes(value); }
@@ -48,20 +36,6 @@ namespace HTTP
 		public void SetHeader(string name, string value)
 		{
 			headers[name] = new List<string> { value };
-		}
-
-		public void AddHeader(string name, string value)
-		{
-			List<string> values;
-			if (!headers.TryGetValue(name, out values))
-				headers[name] = values = new List<string>();
-			values.Add(value);
-		}
-
-		public string GetHeader(string name)
-		{
-			List<string> values;
-			return headers.TryGetValue(name, out values) && values.Count > 0 ? values[0] : string.Empty;
 		}
 
 		/// <summary>Sends without blocking; callback runs on a later frame of the main loop.</summary>
