@@ -10,20 +10,6 @@ public static class NGUITools
 		return Random.Range(min, max + 1);
 	}
 
-	/// <summary>An empty child of parent (identity transform, parent's layer).</summary>
-	public static GameObject AddChild(GameObject parent) {
-		GameObject go = new GameObject();
-		if (parent != null) {
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
-	}
-
 	/// <summary>A copy of prefab placed under parent, keeping the prefab's local position, rotation and
 	/// scale, on the parent's layer.</summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab) {
@@ -55,13 +41,6 @@ public static class NGUITools
 		t.gameObject.SetActive(true);
 		for (int i = 0; i < t.childCount; ++i) if (t.GetChild(i).gameObject.activeSelf) return;
 		for (int i = 0; i < t.childCount; ++i) Activate(t.GetChild(i));
-	}
-
-	public static void Destroy(Object obj) {
-		if (obj == null) return;
-		GameObject go = obj as GameObject;
-		if (go != null) go.transform.parent = null;
-		Object.Destroy(obj);
 	}
 
 	public static void DestroyImmediate(Object obj) {

@@ -14,14 +14,6 @@ public class TweenScale : UITweener
 		scale = from * (1f - factor) + to * factor;
 		if (updateTable) { UITable t = NGUITools.FindInParents<UITable>(gameObject); if (t != null) t.repositionNow = true; }
 	}
-
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale) {
-		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
-		comp.from = comp.scale;
-		comp.to = scale;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
 }
 
 public class TweenPosition : UITweener

@@ -7,11 +7,9 @@ public class UIAnchor : MonoBehaviour
 {
 	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
 
-	public Camera uiCamera;
 	public UIWidget widgetContainer;
 	public UIPanel panelContainer;
 	public Side side = Side.Center;
-	public bool halfPixelOffset = true;
 	public bool runOnlyOnce = false;
 	public Vector2 relativeOffset = Vector2.zero;
 

@@ -6,9 +6,6 @@ public class UICamera : MonoBehaviour
 {
 	static GameObject mSel;
 
-	public static UICamera current;
-	public static Camera currentCamera;
-
 	/// <summary>The selected object; changing it sends OnSelect(false) to the old one and OnSelect(true) to the new one.</summary>
 	public static GameObject selectedObject {
 		get { return mSel; }
@@ -27,6 +24,4 @@ public class UICamera : MonoBehaviour
 	public static void Notify(GameObject go, string funcName, object obj) {
 		if (go != null) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
-
-	public Camera cachedCamera { get { return camera; } }
 }

@@ -9,7 +9,6 @@ public class UIDraggablePanel : MonoBehaviour
 	public delegate void OnDragFinished();
 
 	public bool restrictWithinPanel = true;
-	public bool disableDragIfFits = false;
 	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
 	public Vector3 scale = new Vector3(0f, 1f, 0f);
 	public Vector2 relativePositionOnReset = Vector2.zero;

@@ -13,7 +13,6 @@ public class UIInput : MonoBehaviour
 	public int maxChars = 0;
 	public bool isPassword = false;
 	public bool useLabelTextAtStart = false;
-	public Color activeColor = Color.white;
 	public GameObject eventReceiver;
 	public string functionName = "OnSubmit";
 	public OnSubmitDelegate onSubmit;

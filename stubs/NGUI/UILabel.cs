@@ -5,16 +5,10 @@ using UnityEngine;
 public class UILabel : UIWidget
 {
 	protected string mText = "";
-	protected int mMaxLineWidth = 0;
-	protected int mMaxLineCount = 0;
-	protected bool mMultiline = true;
 	protected bool mPassword = false;
 	protected bool mEncoding = true;
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
-	public int lineWidth { get { return mMaxLineWidth; } set { mMaxLineWidth = value; } }
-	public int maxLineCount { get { return mMaxLineCount; } set { mMaxLineCount = value; } }
-	public bool multiLine { get { return mMultiline; } set { mMultiline = value; } }
 	public bool password { get { return mPassword; } set { mPassword = value; } }
 	public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
 

@@ -12,14 +12,10 @@ public class UIPanel : MonoBehaviour
 	private UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
 	private Vector4 mClipRange = Vector4.zero;
 	private Vector2 mClipSoftness = new Vector2(40f, 40f);
-	public bool widgetsAreStatic = false;
-	public bool depthPass = false;
 
 	public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 	public Vector4 clipRange { get { return mClipRange; } set { mClipRange = value; } }
 	public Vector2 clipSoftness { get { return mClipSoftness; } set { mClipSoftness = value; } }
-
-	public void Refresh() { }
 
 	/// <summary>The offset that brings the rectangle min..max inside the clip range (minus softness).</summary>
 	public Vector3 CalculateConstrainOffset(Vector2 min, Vector2 max) {

@@ -5,19 +5,14 @@ using UnityEngine;
 public class UISprite : UIWidget
 {
 	public enum Type { Simple, Sliced, Tiled, Filled }
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 	protected string mSpriteName = "";
 	protected Type mType = Type.Simple;
 	protected float mFillAmount = 1f;
-	protected FillDirection mFillDirection = FillDirection.Radial360;
-	protected bool mInvert = false;
 
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 	public virtual Type type { get { return mType; } set { mType = value; } }
 	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-	public FillDirection fillDirection { get { return mFillDirection; } set { mFillDirection = value; } }
-	public bool invert { get { return mInvert; } set { mInvert = value; } }
 }
 
 public class UISlicedSprite : UISprite

@@ -5,20 +5,14 @@ using UnityEngine;
 public class UITexture : UIWidget
 {
 	protected Shader mShader;
-	protected Texture mTexture;
 
 	public Shader shader { get { return mShader; } set { mShader = value; } }
 
 	public override Material material {
 		get {
-			if (mMat == null) { mMat = new Material(mShader); if (mTexture != null) mMat.mainTexture = mTexture; }
+			if (mMat == null) mMat = new Material(mShader);
 			return mMat;
 		}
 		set { mMat = value; }
-	}
-
-	public override Texture mainTexture {
-		get { return mMat != null ? mMat.mainTexture : mTexture; }
-		set { mTexture = value; if (mMat != null) mMat.mainTexture = value; }
 	}
 }

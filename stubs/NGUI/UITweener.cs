@@ -14,11 +14,9 @@ public abstract class UITweener : MonoBehaviour
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
-	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 	public OnFinished onFinished;
@@ -38,8 +36,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta;
 		}
 	}
-	public float tweenFactor { get { return mFactor; } }
-	public AnimationOrTween.Direction direction { get { return mAmountPerDelta < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
 
 	void OnDisable() { mStarted = false; }
 
@@ -104,12 +100,6 @@ public abstract class UITweener : MonoBehaviour
 		mStarted = false;
 		mFactor = mAmountPerDelta < 0f ? 1f : 0f;
 		Sample(mFactor, false);
-	}
-
-	public void Toggle() {
-		if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-		else mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);

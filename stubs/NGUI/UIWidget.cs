@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UIWidget (NGUI not to be had here): the base of the visible UI elements, holding
-// colour, pivot, depth and material. Sizes are the transform's localScale, as in NGUI 2; nothing is drawn.
+// colour, pivot and material. Sizes are the transform's localScale, as in NGUI 2; nothing is drawn.
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -8,22 +8,14 @@ public class UIWidget : MonoBehaviour
 
 	protected Color mColor = Color.white;
 	protected Pivot mPivot = Pivot.Center;
-	protected int mDepth = 0;
 	protected Material mMat;
 	protected Vector4 mBorder = Vector4.zero;
 
 	public Transform cachedTransform { get { return transform; } }
-	public GameObject cachedGameObject { get { return gameObject; } }
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public float alpha { get { return mColor.a; } set { Color c = mColor; c.a = value; mColor = c; } }
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
-	public int depth { get { return mDepth; } set { mDepth = value; } }
 	public virtual Material material { get { return mMat; } set { mMat = value; } }
-	public virtual Texture mainTexture {
-		get { Material m = material; return m != null ? m.mainTexture : null; }
-		set { Material m = material; if (m != null) m.mainTexture = value; }
-	}
 	public virtual Vector4 border { get { return mBorder; } set { mBorder = value; } }
 
 	/// <summary>Size in the widget's own units (the transform's scale gives the real size): 1x1 for most widgets.</summary>
@@ -43,5 +35,4 @@ public class UIWidget : MonoBehaviour
 
 	/// <summary>No atlases here, so the widget keeps the size it has.</summary>
 	public virtual void MakePixelPerfect() { }
-	public void MarkAsChanged() { }
 }
