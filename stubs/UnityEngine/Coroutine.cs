@@ -1,4 +1,4 @@
-// Stand-in for Unity's YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate
+// Stand-in for Unity's YieldInstruction, Coroutine, WaitForSeconds, WaitForEndOfFrame
 // and AsyncOperation (engine not rebuilt): what a coroutine may yield; the Scheduler interprets them.
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +8,6 @@ namespace UnityEngine {
 
 	public sealed partial class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
-		internal string methodName;
-		internal IEnumerator root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitFor;
 		internal float resumeAt;
@@ -23,12 +21,8 @@ namespace UnityEngine {
 	}
 
 	public sealed partial class WaitForEndOfFrame : YieldInstruction {}
-	public sealed partial class WaitForFixedUpdate : YieldInstruction {}
 
 	public partial class AsyncOperation : YieldInstruction {
 		public bool isDone { get; internal set; } = true;
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority;
-		public bool allowSceneActivation = true;
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		internal bool keepOnLoad;
 		Transform transformValue;
 		public int layer;
-		public bool isStatic;
 		string tagValue = "Untagged";
 
 		public GameObject() : this("New Game Object") {}
@@ -29,7 +28,6 @@ namespace UnityEngine {
 		public Transform transform { get { return transformValue; } }
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return tagValue; } set { tagValue = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
-		public bool CompareTag(string t) { return tagValue == t; }
 
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy {
@@ -57,33 +55,18 @@ namespace UnityEngine {
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.Attach(this);
 			components.Add(c);
-			foreach (var req in (RequireComponent[])Attribute.GetCustomAttributes(type, typeof(RequireComponent), true)) {
-				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && GetComponent(r) == null) AddComponent(r);
-			}
+			foreach (var req in (RequireComponent[])Attribute.GetCustomAttributes(type, typeof(RequireComponent), true))
+				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			Runtime.ComponentAdded(c);
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) {
-			Type t = Runtime.FindType(className);
-			return t == null ? null : AddComponent(t);
-		}
 
 		public Component GetComponent(Type type) {
 			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) {
-			foreach (Component c in components) if (!c.destroyed && Runtime.TypeNameMatches(c.GetType(), type)) return c;
-			return null;
-		}
-		public Component[] GetComponents(Type type) {
-			var list = new List<Component>();
-			foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
-			return list.ToArray();
-		}
 		public T[] GetComponents<T>() {
 			var list = new List<T>();
 			foreach (Component c in components) if (!c.destroyed && c is T t) list.Add(t);
@@ -98,13 +81,6 @@ namespace UnityEngine {
 			return null;
 		}
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) {
-			var list = new List<Component>();
-			foreach (Transform t in transformValue.SelfAndDescendants())
-				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents(type));
-			return list.ToArray();
-		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
 			var list = new List<T>();
@@ -112,14 +88,6 @@ namespace UnityEngine {
 				if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
 			return list.ToArray();
 		}
-		public Component GetComponentInParent(Type type) {
-			for (Transform t = transformValue; t != null; t = t.parent) {
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
 		// Unity 4 shortcut properties
 		public Camera camera { get { return GetComponent<Camera>(); } }
@@ -127,7 +95,6 @@ namespace UnityEngine {
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
 		// messages
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -138,8 +105,6 @@ namespace UnityEngine {
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
 			bool got = false;
@@ -147,12 +112,6 @@ namespace UnityEngine {
 				if (t.gameObject.activeInHierarchy) got |= Messages.SendToObject(t.gameObject, methodName, parameter);
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			bool got = false;
-			for (Transform t = transformValue; t != null; t = t.parent) got |= Messages.SendToObject(t.gameObject, methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver! (" + name + ")");
 		}
 
 		// finding
@@ -172,26 +131,12 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag) {
-			foreach (GameObject go in Runtime.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) return go;
-			return null;
-		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			var list = new List<GameObject>();
 			foreach (GameObject go in Runtime.SceneObjects()) if (go.activeInHierarchy && go.tag == tag) list.Add(go);
 			return list.ToArray();
 		}
 
-		public static GameObject CreatePrimitive(PrimitiveType type) {
-			var go = new GameObject(type.ToString());
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<MeshRenderer>();
-			return go;
-		}
-
 		internal override void DestroyNow() { Runtime.DestroyGameObject(this); }
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -53,7 +53,7 @@ namespace UnityEngine {
 			foreach (MethodInfo x in Methods(mb.GetType(), name)) if (x.GetParameters().Length == 0) { m = x; break; }
 			if (m == null) return;
 			object r = Call(mb, m, null);
-			if (r is IEnumerator e && name == "Start") Scheduler.Start(mb, e, null);
+			if (r is IEnumerator e && name == "Start") Scheduler.Start(mb, e);
 		}
 
 		/// <summary>Calls name(value) on one script; true when it has the method.</summary>
@@ -61,7 +61,7 @@ namespace UnityEngine {
 			MethodInfo m = FindMethod(mb.GetType(), name, value, value != null);
 			if (m == null) return false;
 			object r = Call(mb, m, value);
-			if (r is IEnumerator e) Scheduler.Start(mb, e, null);
+			if (r is IEnumerator e) Scheduler.Start(mb, e);
 			return true;
 		}
 

@@ -10,10 +10,8 @@ namespace UnityEngine {
 		string objectName = "";
 		internal bool destroyed;
 		internal bool isAsset = Runtime.AssetMode > 0;
-		public HideFlags hideFlags;
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-		public int GetInstanceID() { return instanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && !this); }
@@ -36,8 +34,6 @@ namespace UnityEngine {
 			if (IsNull(obj)) return;
 			obj.DestroyNow();
 		}
-		public static void DestroyObject(Object obj) { Destroy(obj); }
-		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 
 		internal virtual void DestroyNow() { destroyed = true; }
 
@@ -48,7 +44,6 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 
 		public static Object FindObjectOfType(Type type) {
 			foreach (Object o in Runtime.AllSceneObjects(type)) return o;
@@ -62,8 +57,6 @@ namespace UnityEngine {
 			return list.ToArray();
 		}
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }
 
 namespace UnityEngine {

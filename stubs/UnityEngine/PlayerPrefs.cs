@@ -10,13 +10,9 @@ namespace UnityEngine {
 		public static void SetString(string key, string value) { lock (values) values[key] = value ?? ""; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { lock (values) return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { lock (values) return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { lock (values) return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { lock (values) return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { lock (values) values.Remove(key); }
 		public static void DeleteAll() { lock (values) values.Clear(); }
-		public static void Save() {}
 	}
 }

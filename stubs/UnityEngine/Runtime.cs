@@ -131,12 +131,9 @@ namespace UnityEngine {
 			int index;
 			Action build = Host.FindScene(name, out string sceneName, out index);
 			Application.loadedLevelName = sceneName ?? name;
-			Application.loadedLevel = index;
 			Time.timeSinceLevelLoad = 0f;
 			if (build == null) { Debug.LogWarning("Level '" + name + "' is not registered with the Host: nothing built"); return; }
-			Application.isLoadingLevel = true;
 			Deferred(build);
-			Application.isLoadingLevel = false;
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (mb.live) Messages.Send(mb, "OnLevelWasLoaded", index);
 		}
@@ -155,23 +152,6 @@ namespace UnityEngine {
 		}
 
 		// helpers
-		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
-		internal static Type FindType(string name) {
-			lock (typeCache) {
-				if (typeCache.TryGetValue(name, out Type t)) return t;
-				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
-					Type[] types;
-					try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
-					foreach (Type x in types)
-						if (x != null && typeof(Component).IsAssignableFrom(x) && TypeNameMatches(x, name)) { t = x; break; }
-					if (t != null) break;
-				}
-				if (t != null) typeCache[name] = t;
-				return t;
-			}
-		}
-		internal static bool TypeNameMatches(Type t, string name) { return t.Name == name || t.FullName == name; }
-
 		internal static void ReportException(Exception e) {
 			if (e is TargetInvocationException tie && tie.InnerException != null) e = tie.InnerException;
 			Debug.LogException(e);

@@ -1,5 +1,5 @@
 // Part of the stand-in for Unity's engine core (engine not rebuilt): runs coroutines (yield null,
-// WaitForSeconds, WWW, nested IEnumerator / Coroutine, WaitForEndOfFrame) and Invoke / InvokeRepeating.
+// WaitForSeconds, WWW, nested IEnumerator / Coroutine, WaitForEndOfFrame) and Invoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,13 +10,13 @@ namespace UnityEngine {
 		sealed class Pending { public MonoBehaviour target; public string method; public float due, repeat; }
 		static readonly List<Pending> invokes = new List<Pending>();
 
-		internal static Coroutine Start(MonoBehaviour mb, IEnumerator routine, string methodName) {
+		internal static Coroutine Start(MonoBehaviour mb, IEnumerator routine) {
 			if (routine == null) return null;
 			if (mb.destroyed || (!mb.isAsset && !mb.gameObject.activeInHierarchy)) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = mb, methodName = methodName, root = routine };
+			var c = new Coroutine { owner = mb };
 			c.stack.Push(routine);
 			running.Add(c);
 			Step(c);
@@ -68,9 +68,6 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void Stop(MonoBehaviour mb, string methodName) { StopWhere(c => c.owner == mb && c.methodName == methodName); }
-		internal static void Stop(MonoBehaviour mb, IEnumerator routine) { StopWhere(c => c.owner == mb && c.root == routine); }
-		internal static void Stop(MonoBehaviour mb, Coroutine routine) { StopWhere(c => c == routine); }
 		internal static void StopAll(MonoBehaviour mb) { StopWhere(c => ReferenceEquals(c.owner, mb)); }
 		static void StopWhere(Predicate<Coroutine> match) {
 			foreach (Coroutine c in running.ToArray()) if (match(c)) Finish(c);
@@ -81,9 +78,6 @@ namespace UnityEngine {
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string method) {
 			invokes.RemoveAll(p => ReferenceEquals(p.target, mb) && (method == null || p.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour mb, string method) {
-			return invokes.Exists(p => ReferenceEquals(p.target, mb) && (method == null || p.method == method));
 		}
 		internal static void TickInvokes() {
 			foreach (Pending p in invokes.ToArray()) {
