@@ -1,5 +1,5 @@
 // Stand-in for what Unity itself does around the scripts (engine not rebuilt): the player loop, scenes and
-// prefabs registered by name, screen size, key presses, application pause, and a reset between tests.
+// prefabs registered by name, screen size, application pause, and a reset between tests.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,9 +33,7 @@ namespace UnityEngine {
 			FrameDeltaTime = 1f / 30f;
 			Time.Reset();
 			Screen.Reset();
-			Input.Reset();
 			Application.loadedLevelName = "";
-			Application.loadedLevel = -1;
 			OpenedURLs.Clear();
 			Logs.Clear();
 			Errors.Clear();
@@ -56,8 +54,6 @@ namespace UnityEngine {
 			scenes.RemoveAll(s => string.Equals(s.Key, name, StringComparison.OrdinalIgnoreCase));
 			scenes.Add(new KeyValuePair<string, Action>(name, build));
 		}
-		internal static int SceneCount { get { return scenes.Count; } }
-		internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : "Level" + index; }
 		internal static Action FindScene(string name, out string sceneName, out int index) {
 			for (index = 0; index < scenes.Count; index++)
 				if (string.Equals(scenes[index].Key, name, StringComparison.OrdinalIgnoreCase)) { sceneName = scenes[index].Key; return scenes[index].Value; }
@@ -78,7 +74,6 @@ namespace UnityEngine {
 			for (int i = 0; i < n && posted.TryDequeue(out Action a); i++) {
 				try { a(); } catch (Exception e) { Runtime.ReportException(e); }
 			}
-			Input.BeginFrame();
 			foreach (MonoBehaviour mb in Runtime.behaviours.ToArray())
 				if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Messages.CallLifecycle(mb, "Start"); }
 			foreach (MonoBehaviour mb in Runtime.behaviours.ToArray())
@@ -90,7 +85,6 @@ namespace UnityEngine {
 			Scheduler.Tick(true);
 			Runtime.ProcessDestroyQueue();
 			Runtime.LoadPendingLevel();
-			Input.EndFrame();
 		}
 
 		public static void RunFor(float seconds) {
@@ -111,15 +105,10 @@ namespace UnityEngine {
 		public static void Post(Action action) { if (action != null) posted.Enqueue(action); }
 
 		public static void SetScreenSize(int width, int height) { Screen.width = width; Screen.height = height; }
-		public static void PressKey(KeyCode key) { Input.Press(key); }
 
 		public static void SendApplicationPause(bool paused) {
 			foreach (MonoBehaviour mb in Runtime.behaviours.ToArray())
 				if (mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationPause", paused);
-		}
-		public static void SendApplicationQuit() {
-			foreach (MonoBehaviour mb in Runtime.behaviours.ToArray())
-				if (mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnApplicationQuit", null);
 		}
 	}
 }
