@@ -19,7 +19,6 @@ namespace HTTP
 		public byte[] bytes;
 		public Response response;
 		public HTTPException exception;
-		public RequestState state = RequestState.Waiting;
 		readonly Dictionary<string, List<string>> headers = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
 		public Request(string method, string uri)
@@ -41,7 +40,6 @@ namespace HTTP
 		/// <summary>Sends without blocking; callback runs on a later frame of the main loop.</summary>
 		public void Send(Action<Request> callback = null)
 		{
-			state = RequestState.Waiting;
 			Task.Run(async () => {
 				try {
 					using (HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), uri)) {
@@ -57,7 +55,6 @@ namespace HTTP
 							message.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/octet-stream");
 						}
 						using (HttpResponseMessage answer = await client.SendAsync(message).ConfigureAwait(false)) {
-							state = RequestState.Reading;
 							byte[] body = await answer.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 							response = new Response((int)answer.StatusCode, body);
 						}
@@ -66,7 +63,6 @@ namespace HTTP
 					exception = new HTTPException(e.Message);
 				}
 				Host.Post(() => {
-					state = RequestState.Done;
 					if (callback != null)
 						callback(this);
 				});

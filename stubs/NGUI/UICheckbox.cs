@@ -6,7 +6,6 @@ public class UICheckbox : MonoBehaviour
 {
 	public delegate void OnStateChange(bool state);
 
-	public static UICheckbox current;
 
 	public UISprite checkSprite;
 	public bool startsChecked = true;
@@ -50,10 +49,8 @@ public class UICheckbox : MonoBehaviour
 		}
 		mChecked = state;
 		if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
-		current = this;
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
 			eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
 		if (onStateChange != null) onStateChange(mChecked);
-		current = null;
 	}
 }

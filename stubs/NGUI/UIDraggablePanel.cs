@@ -15,7 +15,6 @@ public class UIDraggablePanel : MonoBehaviour
 	public bool repositionClipping = false;
 	public OnDragFinished onDragFinished;
 
-	private bool mPressed = false;
 
 	UIPanel panel { get { return GetComponent<UIPanel>(); } }
 
@@ -88,7 +87,6 @@ public class UIDraggablePanel : MonoBehaviour
 	}
 
 	public void Press(bool pressed) {
-		mPressed = pressed;
 		if (pressed) { DisableSpring(); return; }
 		UIPanel p = panel;
 		if (restrictWithinPanel && p != null && p.clipping != UIDrawCall.Clipping.None) RestrictWithinBounds(dragEffect == DragEffect.None);

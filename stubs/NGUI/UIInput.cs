@@ -7,7 +7,6 @@ public class UIInput : MonoBehaviour
 {
 	public delegate void OnSubmitDelegate(string inputString);
 
-	public static UIInput current;
 
 	public UILabel label;
 	public int maxChars = 0;
@@ -31,8 +30,6 @@ public class UIInput : MonoBehaviour
 		mDoInit = false;
 		if (useLabelTextAtStart) mText = label.text;
 		mDefaultText = label.text;
-		label.supportEncoding = false;
-		label.password = isPassword;
 		UpdateLabel();
 	}
 
@@ -70,11 +67,9 @@ public class UIInput : MonoBehaviour
 	}
 
 	void Submit() {
-		current = this;
 		if (onSubmit != null) onSubmit(mText);
 		GameObject receiver = eventReceiver != null ? eventReceiver : gameObject;
 		if (!string.IsNullOrEmpty(functionName)) receiver.SendMessage(functionName, mText, SendMessageOptions.DontRequireReceiver);
-		current = null;
 		selected = false;
 	}
 }

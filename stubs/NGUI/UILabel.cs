@@ -5,12 +5,8 @@ using UnityEngine;
 public class UILabel : UIWidget
 {
 	protected string mText = "";
-	protected bool mPassword = false;
-	protected bool mEncoding = true;
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
-	public bool password { get { return mPassword; } set { mPassword = value; } }
-	public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
 
 	public override Vector2 relativeSize {
 		get {

@@ -10,7 +10,6 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style { Once, Loop, PingPong }
 	public delegate void OnFinished(UITweener tween);
 
-	public static UITweener current;
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
@@ -56,11 +55,9 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			if ((mFactor == 1f && mAmountPerDelta > 0f) || (mFactor == 0f && mAmountPerDelta < 0f)) enabled = false;
-			current = this;
 			if (onFinished != null) onFinished(this);
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
-			current = null;
 		} else Sample(mFactor, false);
 	}
 

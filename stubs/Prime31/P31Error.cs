@@ -5,13 +5,10 @@ namespace Prime31
 	public class P31Error
 	{
 		public string message;
-		public string domain;
-		public int code;
 
 		public P31Error(string message)
 		{
 			this.message = message;
-			this.domain = "StandIn";
 		}
 
 		public override string ToString()
