@@ -148,7 +148,7 @@ namespace GameServer
 			Auth(app, s, "POST", "/users/facebook", (c, me, b) => s.PostFacebookUser(me, b));
 			Auth(app, s, "GET", "/users/search", (c, me, b) => s.SearchByName(me, Query(c, "name")));
 			Auth(app, s, "GET", "/users/best", (c, me, b) => s.SearchBest(me));
-			Auth(app, s, "GET", "/users/{id}", (c, me, b) => s.SearchById(me, Route(c, "id") == "me" ? me.Id.ToString() : Route(c, "id")));
+			Auth(app, s, "GET", "/users/{id}", (c, me, b) => s.SearchById(me, Route(c, "id")));
 			// friends, chat, ranking
 			Auth(app, s, "GET", "/friends", (c, me, b) => s.Friends(me, Query(c, "facebook") == "true"));
 			Auth(app, s, "POST", "/friends", (c, me, b) => s.Follow(me, b));
