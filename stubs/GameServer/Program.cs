@@ -150,7 +150,7 @@ namespace GameServer
 			Auth(app, s, "GET", "/users/best", (c, me, b) => s.SearchBest(me));
 			Auth(app, s, "GET", "/users/{id}", (c, me, b) => s.SearchById(me, Route(c, "id")));
 			// friends, chat, ranking
-			Auth(app, s, "GET", "/friends", (c, me, b) => s.Friends(me, Query(c, "facebook") == "true"));
+			Auth(app, s, "GET", "/friends", (c, me, b) => s.Friends(me));
 			Auth(app, s, "POST", "/friends", (c, me, b) => s.Follow(me, b));
 			Auth(app, s, "DELETE", "/friends/{id}", (c, me, b) => s.Unfollow(me, RouteId(c, "id")));
 			Auth(app, s, "GET", "/classmates", (c, me, b) => s.ClassMates(me));
