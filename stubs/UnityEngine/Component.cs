@@ -1,7 +1,5 @@
 // Stand-in for Unity's Component and Behaviour (engine not rebuilt): the owner object, the GetComponent family,
 // messages, and Behaviour.enabled running OnEnable/OnDisable as Unity does.
-using System;
-
 namespace UnityEngine {
 	public partial class Component : Object {
 		GameObject owner;
