@@ -241,10 +241,10 @@ public class MenuLevelTest : MonoBehaviour {
 				challengeData.Questions.Add(cqObj);
 			}
 
+			showNextQuestion();
 		}
 
 		Utils.setLoading(false);
-		showNextQuestion();
 
 	}
 

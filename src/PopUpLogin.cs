@@ -94,7 +94,7 @@ public class PopUpLogin : MonoBehaviour {
 	public void OnSubmit() {
 		cancelFocus();
 		//check for invalid parameters
-		if ((nameLabel.text.Length > 3) && (!nameLabel.text.Equals(cueName)) && (passwordLabel.text.Length > 1) && (!passwordLabel.text.Equals(cuePassword))) {
+		if ((nameLabel.text.Length > 3) && (!nameLabel.text.Equals(cueName)) && (passwordLabel.text.Length > 0) && (!passwordLabel.text.Equals(cuePassword))) {
 			Debug.Log("LOGGING IN");
 			User.setEmail(nameLabel.text);
 			User.setPassword(passwordLabel.text);

@@ -1,6 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using GameServer;
 using MiniJSON;
 using UnityEngine;
 using Xunit;
@@ -102,13 +105,13 @@ public class AccountTests : GameTest
 	[Fact]
 	public void A2_SignIn()
 	{
-		SignIn("alice");
+		SignIn("alice", "s");
 		User.clear();
 		LoginScreen().LoginAccount();
 		Host.RunFrame();
 		PopUpLogin popUp = Find<PopUpLogin>("PopUpLogin");
 		popUp.nameInput.text = "alice@mail.com";
-		popUp.passInput.text = "secret";
+		popUp.passInput.text = "s";
 		popUp.OnSubmit();
 		Until(() => Application.loadedLevelName != "", "next scene");
 		Assert.Equal("MenuAvatar", Application.loadedLevelName);
@@ -331,6 +334,20 @@ public class AccountTests : GameTest
 		Assert.Equal(L("MenuLevel" + UserData.LEVELS[3]), TakeLevelTest(7, 5, 3));
 		SignIn("alice");
 		Assert.Equal(UserData.LEVELS[3], User.getLevel());
+	}
+
+	[Fact]
+	public void A8_NoQuestionsSavesNoLevel()
+	{
+		SignIn("alice");
+		((Catalogue)typeof(Store).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server.Store)).LevelTest = JsonDocument.Parse("[]").RootElement;
+		Screen<MenuLevelTest>();
+		Until(() => Popups().Count > 0, "warning");
+		Host.RunFor(0.5f);
+		Assert.Equal(new[] { "Warning: " + L("ChallengeQuestionsNotFound") }, Popups());
+		Assert.Equal(-1, User.getLevel());
+		Yes();
+		Until(() => Application.loadedLevelName == "MenuLogin", "login");
 	}
 
 	[Theory]
