@@ -57,7 +57,7 @@ public class MenuHome : MonoBehaviour {
 				
 				// Half the time the premium upsell replaces the Flurry interstitial; both paths
 				// end in flurry_adClosed, which loads the banner.
-				if(NGUITools.RandomRange(0,2) == 0){
+				if(NGUITools.RandomRange(0,1) == 0){
 					Utils.showBecomePremiumInterstitial(this.gameObject);
 				}else{
 					FlurryPlugin.getAd("Interstitial");
@@ -229,6 +229,8 @@ public class MenuHome : MonoBehaviour {
 	
 	private void getTournamentsSuccess(string result){
 		IList resultList = (IList) Json.Deserialize(result);
+		// Counted again from each list, so a refresh does not add the same matches twice.
+		activeTournaments = 0;
 
 		// Four sections in display order; the section type below, from 1 to 4, picks index type
 		// minus 1.
@@ -409,6 +411,8 @@ public class MenuHome : MonoBehaviour {
 		refreshingTournamentList = false;
 		Utils.setLoading(false);
 		Utils.showPopUp(gameObject, "Panel", "getAcademicChallengesFailed", "ico_warning", Localization.instance.Get("PopUpTitleWarning") , errors, false);
+		// The chain goes on after a class challenges failure too, so matches still load.
+		Server.GetTournaments();
 	}
 	
 	// OnFlip

@@ -30,9 +30,9 @@ public class PopUpChampionshipEnd : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Init must run before Start, because the totals are read here. With no games played the
-		// total is 0 and the won share becomes NaN.
+		// circle stays empty.
 		total = lost + won + tied;
-		endingCircleValue = (float)won / (float)total;
+		endingCircleValue = total > 0 ? (float)won / (float)total : 0.0f;
 		lostLabel.text = "" + lost;
 		totalLabel.text = "" + total;
 		wonLabel.text = "" + won;

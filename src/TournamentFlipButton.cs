@@ -472,7 +472,7 @@ public class TournamentFlipButton : MonoBehaviour {
 		NGUITools.SetActive(gameObject, false);
 		// The hidden row would still hold its slot, so the grid is told to lay out again.
 		transform.parent.gameObject.GetComponent<UIGrid>().repositionNow = true;
-		DestroyImmediate(this);
+		DestroyImmediate(gameObject);
 	}
 	
 	private void deleteTournamentFailed(string errors)

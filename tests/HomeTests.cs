@@ -280,6 +280,55 @@ public class HomeTests : GameTest
 	}
 
 	[Fact]
+	public void MatchesCountedOnceOverRefresh()
+	{
+		List<string> rivals = Rivals(5);
+		Id("alice");
+		foreach (string rival in rivals) Post(rival, 10);
+		Host.RegisterScene("MenuHome", () => Screen<MenuHome>(h => {
+			h.TutorialHomeNewGame.gameObject.SetActive(false);
+			h.TutorialHomeChampionships.gameObject.SetActive(false);
+			Scene.Child("Header", h.buttonsGrid.gameObject);
+		}));
+		MenuHome home = Home();
+		home.RefreshTournamentsList();
+		Until(() => Rows(home).Count == 5 && UnityEngine.Object.FindObjectOfType<LoadingSpinner>() == null, "refreshed");
+		home.NewChallenge();
+		Until(() => Application.loadedLevelName == "MenuNewChallenge", "new challenge");
+	}
+
+	[Fact]
+	public void MatchesLoadWhenClassChallengesFail()
+	{
+		Id("bob");
+		As("sam@academy.test", "student");
+		string sam = User.getID(), url = Server.BaseURL;
+		As("bob");
+		Post(sam, 50);
+		As("sam@academy.test", "student");
+		Action<string> cut = r => Server.BaseURL = "http://127.0.0.1:1", mend = e => Server.BaseURL = url;
+		Server.getChampionshipsSuccess += cut;
+		Server.getAcademicChallengesFailedEvent += mend;
+		try {
+			MenuHome home = Home();
+			Until(() => Rows(home).Count == 1, "matches");
+			Assert.Single(Popups());
+		} finally {
+			Server.getChampionshipsSuccess -= cut;
+			Server.getAcademicChallengesFailedEvent -= mend;
+		}
+	}
+
+	[Fact]
+	public void ChampionshipWithNoGamesStillTallies()
+	{
+		Host.Build(() => Scene.Child("Panel", null).AddComponent<UIPanel>());
+		Utils.showEndChampionshipPopUp(0, 0, 0);
+		Host.RunFor(3f);
+		Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<PopUpChampionshipEnd>().greenCircle.fillAmount);
+	}
+
+	[Fact]
 	public void H9_Promotion()
 	{
 		Scene.Prefab<PopUpProChampionshipEnd>("PopUpProChampionshipEnd");
@@ -295,7 +344,7 @@ public class HomeTests : GameTest
 	{
 		Id("alice");
 		int seed = 0;
-		do UnityEngine.Random.seed = ++seed; while (NGUITools.RandomRange(0, 2) != 0);
+		do UnityEngine.Random.seed = ++seed; while (NGUITools.RandomRange(0, 1) != 0);
 		UnityEngine.Random.seed = seed;
 		PlayerPrefs.SetInt("ShowInterSitial", 1);
 		PlayerPrefs.SetInt("TutorialHomeNewGame", 1);
