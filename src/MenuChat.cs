@@ -18,6 +18,7 @@ public class MenuChat : MonoBehaviour
     
     private UserData rivalData;
     private string backToScene;
+    private string sentMessage;
 	
 	// Use this for initialization
 	void Start ()
@@ -36,9 +37,8 @@ public class MenuChat : MonoBehaviour
         GameObject obj = GameObject.Find("userData");
         if(obj != null) {
             UserDataList list = obj.GetComponent<UserDataList>();
-            // The lookup takes index 0 with no count check, so an empty list throws here instead
-            // of reaching the not-found popup.
-            rivalData = list.elements[0];
+            // An empty list leaves no rival, which reaches the not-found popup below.
+            if(list.elements.Count > 0) rivalData = list.elements[0];
         }
         // Without a rival there is no user id to fetch or post messages for, so the screen stops
         // after the warning.
@@ -76,9 +76,10 @@ public class MenuChat : MonoBehaviour
     
     public void SendChatMessage () {
     	string message = chatInput.text;
-        // Pipe characters are stripped before sending. PostChatMessageSuccess strips them again so
-        // the local copy matches what was sent.
+        // Pipe characters are stripped before sending; PostChatMessageSuccess shows the text kept
+        // here, so the local copy matches what was sent.
         message = message.Replace("|", string.Empty);
+        sentMessage = message;
         Server.PostChatMessage(rivalData.UserID, message);
 	}
 
@@ -111,9 +112,8 @@ public class MenuChat : MonoBehaviour
         	Server.postChatMessageSuccess -= PostChatMessageSuccess;
     		Server.postChatMessageFailed -= PostChatMessageFailed;
             
-            // This deletes "BackToScene", which is not the "ChatBackScene" key that Start reads,
-            // so the stored back scene survives this call.
-            PlayerPrefs.DeleteKey("BackToScene");
+            // The back scene is read once in Start, so the next chat opened starts from the default.
+            PlayerPrefs.DeleteKey("ChatBackScene");
     	}
 
     	void GetChatMessagesSuccess(string result) {
@@ -161,12 +161,11 @@ public class MenuChat : MonoBehaviour
 			// The message is stamped with the device's local clock, not a server time. This can
 			// differ from the times shown for fetched history.
 			string time =  DateTime.Now.ToString("HH:mm:ss") +" (" + DateTime.Now.ToString("dd/MM/yyyy") +")";
-            // The text is read back from the input here, so any edit made between sending and this
-            // reply ends up in the shown entry.
-            string message = chatInput.text;
-            message = message.Replace("|", string.Empty);
+            // The entry shows the text that was sent; the input is cleared only when it still holds
+            // that text, so anything typed while the post was pending stays.
+            string message = sentMessage;
             AddChatMessage(true, time, message, User.getAvatarColorSet(), User.getAvatarMark());
-            chatInput.text = string.Empty;
+            if(chatInput.text.Replace("|", string.Empty) == message) chatInput.text = string.Empty;
             chatInput.selected = false;
             chatTable.repositionNow = true;
     	}

@@ -65,13 +65,14 @@ public class MenuFriendsList : MonoBehaviour
 	/** Invoked by the execution of onDragFinished by the draggablePanel and makes the grid possible infinite scrolling */
 	public void OnDragFinished ()
 	{
-		// The time check stops a single drag from loading several pages in a row.
-		if ((Time.timeSinceLevelLoad - lastPagingTime) < maxPagingLapse) return;
+		// The time check stops a single drag from loading several pages in a row; with no list
+		// there is nothing to page.
+		if ((Time.timeSinceLevelLoad - lastPagingTime) < maxPagingLapse || userDataList == null) return;
 		lastPagingTime = Time.timeSinceLevelLoad;
 
 		int loadFriendCount = friendsPerPage;
 		// The last page is clamped to the items left. For example, with 23 items and index 19, 3
-		// are loaded. A null userDataList throws here.
+		// are loaded.
 		if (lastShownFriendIndex + 1 + friendsPerPage > userDataList.elements.Count) 
 		{
 			loadFriendCount = userDataList.elements.Count - (lastShownFriendIndex + 1);

@@ -133,9 +133,10 @@ public class MenuShop : MonoBehaviour
     /// </summary>
     public void Tab3Clicked()
     {   
-        // A premium user never sees the plans. The tab index stays unchanged, so confirming the
-        // popup redraws the previous tab.
+        // A premium user never sees the plans. Confirming the popup redraws the previous tab, or
+        // the power-ups when the shop was opened on the plans.
         if(User.isPremium()){
+            if(selectedTab == 3) selectedTab = 0;
             ClearEntries();
             Utils.showPopUp(this.gameObject, "Panel", "alreadyPremium", "ico_warning", Localization.instance.Get("PopUpTitleWarning"), Localization.instance.Get("MenuShopAlreadyPremium"), false);
             return;

@@ -77,9 +77,10 @@ public class MenuUserProfile : MonoBehaviour
         GameObject data = GameObject.Find("userData");
         if (data != null)
         {
-            // Only the first element of the list is shown; an empty list is assumed not to occur
-            // here.
-            userData = data.GetComponent<UserDataList>().elements[0];
+            // Only the first element of the list is shown; an empty list leaves no user, which
+            // reaches the not-found popup.
+            UserDataList list = data.GetComponent<UserDataList>();
+            if (list.elements.Count > 0) userData = list.elements[0];
         }
         
 		if (userData == null)
@@ -148,6 +149,10 @@ public class MenuUserProfile : MonoBehaviour
 		Server.getTrophiesFailed -= onGetTrophiesFailed;
 		Server.getReportsSuccess -= onGetReportsSuccess;
 		Server.getReportsFailed -= onGetReportsFailed;
+		Server.postFriendSuccess -= FriendSuccess;
+		Server.postFriendFailed -= FriendFailed;
+		Server.deleteFriendSuccess -= FriendSuccess;
+		Server.deleteFriendFailed -= FriendFailed;
 	}
 	
 	private void onSearchUserSuccess(string result)
@@ -577,11 +582,16 @@ public class MenuUserProfile : MonoBehaviour
     }
 	
 	/// <summary>
-	/// Both the add and remove events are bound to the same handlers, and whichever one fires
-	/// unbinds all four, so one request leaves no handlers behind.
+	/// Both the add and remove events are bound to the same handlers, once however often it is
+	/// tapped, and whichever one fires unbinds all four, so one request leaves no handlers behind.
 	/// </summary>
 	public void ToggleFriend()
 	{	
+		Server.postFriendSuccess -= FriendSuccess;
+		Server.postFriendFailed -= FriendFailed;
+		Server.deleteFriendSuccess -= FriendSuccess;
+		Server.deleteFriendFailed -= FriendFailed;
+
 		Server.postFriendSuccess += FriendSuccess;
 		Server.postFriendFailed += FriendFailed;
 		

@@ -12,8 +12,7 @@ using UnityEngine;
 public class User
 {
 	/// <summary>
-	/// Kept in memory only; clear() does not empty it, so ClearOwnedThemes must be called
-	/// separately when the player changes.
+	/// Kept in memory only; clear() empties it with the stored keys when the player changes.
 	/// </summary>
 	private static Dictionary<int,string> ownedThemes = new Dictionary<int,string> ();
 
@@ -349,8 +348,8 @@ public class User
 	}
 
 	/// <summary>
-	/// Deletes the profile keys, but "Classroom" and "isTeacher" are not among them and the
-	/// in-memory theme set is untouched.
+	/// Deletes the profile keys, classroom and teacher flag included, and empties the in-memory
+	/// theme set.
 	/// </summary>
 	public static void clear(){
 		PlayerPrefs.DeleteKey("ID");
@@ -373,5 +372,8 @@ public class User
 		PlayerPrefs.DeleteKey("GCMRegisteredOnServer");
 		PlayerPrefs.DeleteKey("OwnedThemes");
 		PlayerPrefs.DeleteKey("Academy");
+		PlayerPrefs.DeleteKey("Classroom");
+		PlayerPrefs.DeleteKey("isTeacher");
+		ClearOwnedThemes();
 	}
 }

@@ -210,6 +210,30 @@ public class ProfileShopTests : GameTest, IDisposable
 		Assert.Equal("Right", e.gameObject.tag);
 		Assert.Matches(@"^\d\d:\d\d:\d\d \(\d\d/\d\d/\d{4}\)$", e.TimeLabel.text);
 		Assert.Equal("", c.chatInput.text);
+		c.chatInput.text = "Sent";
+		c.SendChatMessage();
+		c.chatInput.text = "Draft";
+		Until(() => c.chatTable.transform.childCount == 2, "second message sent");
+		Assert.Equal("Sent", Kids<ChatEntry>(c.chatTable)[1].MessageLabel.text);
+		Assert.Equal("Draft", c.chatInput.text);
+	}
+
+	[Fact]
+	public void ChatWithoutRivalThenBackSceneUsedOnce()
+	{
+		new GameObject("userData").AddComponent<UserDataList>();
+		Screen<MenuChat>();
+		Host.RunFrame();
+		Assert.Equal("Warning: \nPlayer not found.", Popups().Single());
+		string bob = Id("bob");
+		Host.LoadScene("MenuHome");
+		PlayerPrefs.SetString("ChatBackScene", "MenuUserProfile");
+		foreach (string back in new[] { "MenuUserProfile", "MenuHome" }) {
+			MenuChat c = Chat(bob, "bob");
+			Host.RunFrame();
+			c.Back();
+			Until(() => Application.loadedLevelName == back, back);
+		}
 	}
 
 	static MenuRanking Ranking()
@@ -369,7 +393,7 @@ public class ProfileShopTests : GameTest, IDisposable
 	[Fact]
 	public void G2_LogOff()
 	{
-		SignIn("alice");
+		LogIn("teacher@academy.test", "teacher");
 		FacebookCombo.login();
 		Until(() => FacebookCombo.StandInSessionOpen, "facebook session");
 		MenuConfig c = Config();
@@ -378,7 +402,8 @@ public class ProfileShopTests : GameTest, IDisposable
 		Yes();
 		Until(() => Application.loadedLevelName == "Splash", "splash");
 		Assert.True(User.isNew());
-		Assert.Equal("", User.getName() + User.getEmail() + User.getPassword() + User.getAuthenticationToken());
+		Assert.Equal("", User.getName() + User.getEmail() + User.getPassword() + User.getAuthenticationToken() + User.getClassroom());
+		Assert.False(User.isTeacher());
 		Assert.False(FacebookCombo.StandInSessionOpen);
 	}
 
@@ -508,6 +533,19 @@ public class ProfileShopTests : GameTest, IDisposable
 		Assert.Equal(new[] { "9 50 coins $0.99", "10 150 coins 1,89 €", "11 500 coins $4.99", "12 5 free coins Free" }, Items(s));
 		s.Tab3Clicked();
 		Assert.Equal("16 Lifetime 17,99 €", Items(s)[3]);
+	}
+
+	[Fact]
+	public void PremiumPlayerSentToThePlansSeesPowerups()
+	{
+		SignIn("alice");
+		User.setPremium(true);
+		PlayerPrefs.SetInt("SelectedShopTab", 3);
+		MenuShop s = Shop();
+		Until(() => Popups().Count == 1, "premium warning");
+		Yes();
+		Assert.Equal("1 5 powerups 10", Items(s)[0]);
+		Assert.Empty(Popups());
 	}
 
 	[Fact]
