@@ -37,9 +37,9 @@ public class MatchSpriteToLabelSize : MonoBehaviour
             newSpriteSize.y *= labelSize.y;
 
             // The left border cancels out: width is text + border.z - border.x + 2*paddingX, and
-            // height adds border.w - border.y - 2*paddingY.
+            // height adds border.w - border.y + 2*paddingY.
             newSpriteSize.x += Sprite.border.x + Sprite.border.z + ((paddingX - Sprite.border.x) * 2);
-            newSpriteSize.y += Sprite.border.y + Sprite.border.w + ((-paddingY - Sprite.border.y) * 2);
+            newSpriteSize.y += Sprite.border.y + Sprite.border.w + ((paddingY - Sprite.border.y) * 2);
             newSpriteSize.z = 1;
 
             spriteTransform.localScale = newSpriteSize;

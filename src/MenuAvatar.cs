@@ -13,7 +13,7 @@ public class MenuAvatar : MonoBehaviour
     public float page2X = 0;
 
     /// <summary>
-    /// A negative stored index means none was chosen, so one of 0-6 is picked at random and saved
+    /// A negative stored index means none was chosen, so one of 0-7 is picked at random and saved
     /// as well.
     /// </summary>
     void Awake()

@@ -341,8 +341,8 @@ public class Utils {
 	}
 
 	/// <summary>
-	/// Shuffles by drawing unused slots, and blanks each drawn slot in the caller's array, so the
-	/// input is emptied afterwards. An input already holding an empty string never finishes.
+	/// Shuffles by drawing unused slots, and sets each drawn slot of the caller's array to null, so
+	/// the input is emptied afterwards.
 	/// </summary>
 	public static string[] RandomizeStrings(string[] arr) {
 
@@ -355,10 +355,10 @@ public class Utils {
 				// Next() is non-negative, so the modulo stays in range; an empty array is never
 				// entered.
 				toTake = _random.Next()%(arr.Length);
-			}while(arr[toTake]==string.Empty);
+			}while(arr[toTake]==null);
 				
 			newArr[j] = arr[toTake];
-			arr[toTake]=string.Empty;
+			arr[toTake]=null;
 		}
 		
 		return newArr;

@@ -26,8 +26,18 @@ public class WebImageDisplay : MonoBehaviour
 			if (this.uiTexture == null)
 				return;
 		}
-		// Show the fallback at once so the slot is never blank while the download runs; this
-		// writes to the shared material, which the load later replaces.
+		if (this.uiTexture.material == null)
+		{
+			Shader theShader = this.uiTexture.shader;
+			this.uiTexture.material = new Material(theShader);
+		}
+		else
+		{
+			// Copy the material so the new texture does not change other widgets sharing it.
+			this.uiTexture.material = new Material(this.uiTexture.material);
+		}
+		// Show the fallback at once so the slot is never blank while the download runs; the load
+		// later puts its texture on the same material of this widget's own.
 		this.uiTexture.material.mainTexture = (Texture2D)Resources.Load(this.fallbackImage);
 		base.StartCoroutine(this.LoadImage(this.imageUrl));
 	}
@@ -44,16 +54,6 @@ public class WebImageDisplay : MonoBehaviour
 		else
 		{
 			texture = (Texture2D)Resources.Load(this.fallbackImage);
-		}
-		if (this.uiTexture.material == null)
-		{
-			Shader theShader = this.uiTexture.shader;
-			this.uiTexture.material = new Material(theShader);
-		}
-		else
-		{
-			// Copy the material so the new texture does not change other widgets sharing it.
-			this.uiTexture.material = new Material(this.uiTexture.material);
 		}
 		this.uiTexture.material.mainTexture = texture;
 		this.uiTexture.color = Color.white;
