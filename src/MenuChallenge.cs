@@ -166,6 +166,14 @@ public class MenuChallenge : MonoBehaviour
 				NGUITools.SetActive(optionLabels[i].transform.parent.gameObject, true);
 				optionLabels[i].text = randomizedOptions[i];
 			}
+			// Labels past the question's options are hidden and not clickable, as the split helper
+			// leaves the options it removes.
+			for(int i = currentQuestion.Options.Count; i<optionLabels.Length; i++)
+			{
+				UIAnchor optionAnchor = optionLabels[i].transform.parent.GetComponent<UIAnchor>();
+				optionAnchor.widgetContainer.collider.enabled = false;
+				NGUITools.SetActive(optionAnchor.gameObject, false);
+			}
 			
 			// The split helper removes half the labels and needs at least one wrong answer left,
 			// so it is greyed out when there are fewer than three options or labels.

@@ -359,11 +359,12 @@ public class PlayTests : GameTest
 		ChallengeData d = Prepare(1, 0);
 		MenuChallenge mc = Wait<MenuChallenge>();
 		Assert.Equal(new[] { 1201, 1202, 1203, 1204, 1205 }, d.Questions.Select(q => q.Id));
+		d.Questions[1].Options[3] = "";
 		Turn(2f, true, () => {
 			Assert.Equal(("Choose the right word", "She ___ to school every day."), (mc.TextTitle.text, mc.TextQuestion.text));
 			Joker(mc.JokerTime);
 		});
-		Turn(1f);
+		Turn(1f, true, () => Assert.Equal(3, mc.optionLabels.Count(l => l.gameObject.activeInHierarchy)));
 		Turn(1f, false, () => Assert.True(mc.ImageRoot.activeSelf && !mc.TextRoot.activeSelf));
 		Assert.Equal("4", mc.PowerupCount.text);
 		Turn(1f);
