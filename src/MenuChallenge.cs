@@ -175,8 +175,8 @@ public class MenuChallenge : MonoBehaviour
 				NGUITools.SetActive(optionAnchor.gameObject, false);
 			}
 			
-			// The split helper removes half the labels and needs at least one wrong answer left,
-			// so it is greyed out when there are fewer than three options or labels.
+			// The split helper removes half the options shown and needs at least one wrong answer
+			// left, so it is greyed out when there are fewer than three options or labels.
 			if(currentQuestion.Options.Count < 3 || optionLabels.Length < 3)
 			{
 				JokerSplitButton.collider.enabled = false;
@@ -464,12 +464,12 @@ public class MenuChallenge : MonoBehaviour
 	
 	private void UseSplitJoker()
 	{
-		int[] availableOptions = new int[optionLabels.Length];
-		for(int i = 0; i<optionLabels.Length; i++)
+		int[] availableOptions = new int[Math.Min(currentQuestion.Options.Count, optionLabels.Length)];
+		for(int i = 0; i<availableOptions.Length; i++)
 			availableOptions[i] = i;
 		
-		//acha duas opções erradas que ainda não foram mostradas para o tira-tira
-		int[] toKill = new int[optionLabels.Length/2];
+		// Finds half the options shown (two of four, one of three), all wrong, for the split.
+		int[] toKill = new int[availableOptions.Length/2];
 		for(int i = 0; i<toKill.Length; i++)
 			toKill[i] = -1;
 		

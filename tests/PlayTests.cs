@@ -545,6 +545,8 @@ public class PlayTests : GameTest
 	public void SplitJoker_KeepsRightOptionAndRevealsLetters(int skill)
 	{
 		ChallengeData d = Prepare(skill, 0);
+		WaitTimer();
+		if (skill == 1) d.Questions[4].Options[3] = "";
 		for (int q = 0; q < 5; q++) {
 			WaitTimer();
 			string want = d.Questions[q].Options[0];
@@ -552,7 +554,7 @@ public class PlayTests : GameTest
 			MenuChallenge mc = Find<MenuChallenge>();
 			if (mc != null) {
 				List<string> shown = mc.optionLabels.Where(l => l.gameObject.activeInHierarchy).Select(l => l.text).ToList();
-				Assert.Equal(2, shown.Count);
+				Assert.Equal((2, d.Questions[q].Options.Count / 2), (shown.Count, mc.optionSplitPunches.Count(p => p.activeSelf)));
 				Assert.Contains(want, shown);
 				Tap(want, true);
 			} else {
