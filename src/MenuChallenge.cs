@@ -655,12 +655,13 @@ public class MenuChallenge : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// On resume the current question is recorded as a wrong answer with 0 points and the round
-	/// moves on at once, so pausing the app cannot be used to stop the timer.
+	/// On resume the current question, unless already answered, is recorded as a wrong answer
+	/// with 0 points and the round moves on at once, so pausing the app cannot be used to stop the
+	/// timer.
 	/// </summary>
 	private void OnApplicationPause(bool paused)
 	{
-		if(!paused)
+		if(!paused && (IamPlayer1() ? challengeData.Player1Answers : challengeData.Player2Answers).Count == challengeData.currentQuestion)
 		{
 			inputAllowed = false;
 			timeBar.pause();

@@ -748,9 +748,9 @@ public class MenuChallengeWriting : MonoBehaviour{
 
 	void OnApplicationPause(bool paused){
 		
-		// On resume, the current question is recorded as unanswered with a zero score. The zero
-		// pause makes Update move to the next question on the next frame.
-		if(!paused){// was unpaused
+		// On resume, the current question, unless already answered, is recorded as unanswered
+		// with a zero score. The zero pause makes Update move to the next question on the next frame.
+		if(!paused && (IamPlayer1() ? challengeData.Player1Answers : challengeData.Player2Answers).Count == challengeData.currentQuestion){// was unpaused
 			inputAllowed = false;
 			timeBar.pause();
 

@@ -586,7 +586,14 @@ public class PlayTests : GameTest
 		Host.SendApplicationPause(true);
 		Host.SendApplicationPause(false);
 		Until(() => d.currentQuestion == 1, "the next question");
+		WaitTimer();
+		Tap(d.Questions[1].Options[0], true);
+		Host.SendApplicationPause(true);
+		Host.SendApplicationPause(false);
+		Until(() => d.currentQuestion == 2, "the question after");
 		Play(1f);
+		Host.SendApplicationPause(true);
+		Host.SendApplicationPause(false);
 		Result();
 		Assert.Equal(d.Questions.Select(q => q.Id), d.Player1Answers.Select(a => a.QuestionID));
 		Assert.Equal(new[] { 0, 1, 1, 1, 1 }, d.Player1Answers.Select(a => Math.Sign(a.Score)));
