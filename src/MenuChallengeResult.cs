@@ -145,11 +145,14 @@ public class MenuChallengeResult : MonoBehaviour {
 			int scratchTime = 0;
 			string selectedAnswerLabel = string.Empty;
 
-			// Shows the current user's own answer, whichever player slot they hold.
+			// Shows the current user's own answer, whichever player slot they hold; a second player
+			// who has not played yet has none to show.
 			if (challengeData.Player1.UserID == User.getID()) {
 				rightAnswer = challengeData.Player1Answers[questionIndex].Score > 0;
 				scratchTime = (int)challengeData.Player1Answers[questionIndex].ElapsedTime;
 				selectedAnswerLabel = challengeData.Player1Answers[questionIndex].givenAnswer;
+			} else if (questionIndex >= challengeData.Player2Answers.Count) {
+				return;
 			} else {
 				rightAnswer = challengeData.Player2Answers[questionIndex].Score > 0;
 				scratchTime = (int)challengeData.Player2Answers[questionIndex].ElapsedTime;
@@ -335,7 +338,7 @@ public class MenuChallengeResult : MonoBehaviour {
 	public void TutorialSeen(string token) {
 		if (token == "TutorialChallengeResult") {
 			PlayerPrefs.SetInt("TutorialChallengeResult", 1);
-			// After the tutorial, the first question's detail is opened.
+			// After the tutorial, the first question's detail is opened once the player has answered it.
 			ShowQuestionInfo(0);
 		}
 	}

@@ -429,6 +429,21 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void P5_SecondPlayerViewsResultBeforePlaying()
+	{
+		AlicePosts(true);
+		SignIn("bob");
+		Host.LoadScene("MenuChallengeResult");
+		MenuChallengeResult r = Wait<MenuChallengeResult>();
+		r.ShowQuestionInfo(r.challengeResultEntries[1].P1Mark.gameObject);
+		r.TutorialSeen("TutorialChallengeResult");
+		Assert.Null(Find<PopUpAnswerDetail>());
+		r.Continue();
+		Loaded("MenuChallengeCountdown");
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void P5_FacebookRivalGetsWallPost()
 	{
 		Player("alice", 0);
