@@ -244,7 +244,7 @@ public class MenuChallengeShowStreak : MonoBehaviour {
 					else {
 						newChallengeData.SkillID = ChallengeData.READING;
 					}
-					StartCoroutine("LoadDelayed", "MenuChallengeCountDown");
+					StartCoroutine("LoadDelayed", "MenuChallengeCountdown");
 				}
 				else {
 					StartCoroutine("LoadDelayed", "MenuChallengeSelect");
