@@ -183,12 +183,13 @@ public class MenuChallengeWinLose : MonoBehaviour
 				ambientAudioSource.PlayOneShot(ambientLoseSound);
 		}
 		
-		// Without challenge data a warning pop-up is shown and no XP or coins are set up;
-		// confirming it leads back to MenuHome through onYes.
+		// Without challenge data a warning pop-up is shown and no XP or coins are set up or
+		// counted; confirming it leads back to MenuHome through onYes.
 		GameObject challengeDataObj = GameObject.Find("challengeData");
 		if (challengeDataObj == null) {
 			Utils.setLoading(false);
 			Utils.showPopUp(this.gameObject, "Panel", "ChallengeNotFound", "ico_warning", Localization.instance.Get("PopUpTitleWarning"), Localization.instance.Get("ChallengeNotFound"), false);
+			enabled = false;
 			return;
 		}
 		
@@ -368,7 +369,6 @@ public class MenuChallengeWinLose : MonoBehaviour
 				break;
 			case 4:
 				//show coins bubble
-				state++;
 				if (!CoinsBubbleEnterAnims[0].enabled) {
 					foreach (UITweener tween in CoinsBubbleEnterAnims) {
 						tween.enabled = true;
