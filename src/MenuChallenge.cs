@@ -349,9 +349,10 @@ public class MenuChallenge : MonoBehaviour
 			}
 			
 			// The timer starts after waitingPause elapses (0.5 s, or the clip length) and only
-			// once readyToStart is set by a text, image, audio or tutorial path.
+			// once readyToStart is set by a text, image, audio or tutorial path and no tutorial is
+			// open.
 			waitingPause-=Time.deltaTime;
-			if(readyToStart && waitingPause<=0)
+			if(readyToStart && waitingPause<=0 && !waitingForTutorialPopUp)
 			{
 				timeBar.resume();
 				readyToStart = false;
@@ -572,7 +573,7 @@ public class MenuChallenge : MonoBehaviour
 	
 	/// <summary>
 	/// A failed audio load leaves the round; closing the audio tutorial moves on to any helper
-	/// tutorial still unseen.
+	/// tutorial still unseen, outside academic rounds.
 	/// </summary>
 	public void onYes(string token)
 	{
@@ -582,9 +583,9 @@ public class MenuChallenge : MonoBehaviour
 		}
 		else if(token.Equals("AudioTutorial") )
 		{			
-			if(PlayerPrefs.GetInt("TutorialJokerTime", 0)<1)
+			if(!challengeData.isAcademic && PlayerPrefs.GetInt("TutorialJokerTime", 0)<1)
 				ShowTutorialJokerTime();
-			else if(PlayerPrefs.GetInt("TutorialJokerSplit", 0)<1)
+			else if(!challengeData.isAcademic && PlayerPrefs.GetInt("TutorialJokerSplit", 0)<1)
 				ShowTutorialJokerSplit();
 			else
 				waitingForTutorialPopUp = false;
@@ -727,8 +728,8 @@ public class MenuChallenge : MonoBehaviour
 		
 		if(!string.IsNullOrEmpty(loader.error) || loader.audioClip==null)
 		{
-			// On a failed load the timer is still allowed to start, so the question stays
-			// answerable without audio.
+			// On a failed load the timer is still allowed to start once no tutorial is open, so
+			// the question stays answerable without audio.
 			readyToStart = true;
 		}
 		else

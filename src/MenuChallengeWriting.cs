@@ -682,9 +682,9 @@ public class MenuChallengeWriting : MonoBehaviour{
 		if(token.Equals("loadAudioFailed")){
 			Back();
 		}else if(token.Equals("AudioTutorial")){
-			if(PlayerPrefs.GetInt("TutorialJokerTime", 0) < 1){
+			if(!challengeData.isAcademic && PlayerPrefs.GetInt("TutorialJokerTime", 0) < 1){
 				ShowTutorialJokerTime();
-			}else if(PlayerPrefs.GetInt("TutorialJokerSplit", 0) < 1){
+			}else if(!challengeData.isAcademic && PlayerPrefs.GetInt("TutorialJokerSplit", 0) < 1){
 				ShowTutorialJokerSplit();
 			}else{
 				waitingForTutorialPopUp = false;
