@@ -487,7 +487,7 @@ public class MenuChallengeWriting : MonoBehaviour{
 				waitingPause = audioClip.length;
 			}
 			waitingPause -= Time.deltaTime;
-			if(readyToStart && waitingPause <= 0){
+			if(readyToStart && waitingPause <= 0 && !waitingForTutorialPopUp){
 				timeBar.resume();
 				readyToStart = false;
 			}
@@ -670,9 +670,9 @@ public class MenuChallengeWriting : MonoBehaviour{
 		yield return loader;
 		
 		if(!string.IsNullOrEmpty(loader.error) || loader.audioClip == null){
-			// If loading fails the timer still starts, so the question can be answered without
-			// sound.
-			if(!waitingForTutorialPopUp)readyToStart = true;
+			// If loading fails the timer still starts once no tutorial is open, so the question can
+			// be answered without sound.
+			readyToStart = true;
 		}else{
 			audioClip = loader.GetAudioClip(false, true);
 		}

@@ -407,6 +407,25 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void P4_Writing_FailedClipTimedAfterTheAudioTutorial()
+	{
+		ChallengeData d = Prepare(2, 0);
+		Wait<MenuChallengeWriting>();
+		WaitTimer();
+		PlayerPrefs.SetInt("TutorialAudio", 0);
+		d.Questions[1].MediaType = "audio";
+		d.Questions[1].Title = "file:///no/such/clip.wav";
+		Turn(1f);
+		Until(() => Popups().Count > 0, "the audio tutorial");
+		System.Threading.Thread.Sleep(300); // the failed read lands under the tutorial
+		Host.RunFor(0.2f);
+		Yes();
+		Turn(1f);
+		Assert.InRange(d.Player1Answers[1].ElapsedTime, 1f, 1.2f);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void P5_Result()
 	{
 		MenuChallengeResult r = AlicePosts(true);
