@@ -37,7 +37,7 @@ public class WebImageDisplay : MonoBehaviour
 			this.uiTexture.material = new Material(this.uiTexture.material);
 		}
 		// Show the fallback at once so the slot is never blank while the download runs; the load
-		// later puts its texture on the same material of this widget's own.
+		// later puts its texture on this widget's own material.
 		this.uiTexture.material.mainTexture = (Texture2D)Resources.Load(this.fallbackImage);
 		base.StartCoroutine(this.LoadImage(this.imageUrl));
 	}
